@@ -103,7 +103,7 @@ namespace AutoUpdate
                         ent.FileName = ent.FileName.Substring(path1.Length+1);
 
                         //ファイルがあって、更新日付が同じだったらスルーする
-                        if (!ent.IsDirectory && System.IO.File.Exists(System.IO.Path.GetFullPath(ent.FileName)) && System.IO.File.GetLastWriteTime(ent.FileName)==ent.LastModified)
+                        if (!ent.IsDirectory && System.IO.File.Exists(System.IO.Path.GetFullPath("../" + ent.FileName)) && System.IO.File.GetLastWriteTime("../" + ent.FileName)==ent.LastModified)
                         {
                             continue;
                         }

@@ -108,5 +108,17 @@ namespace AutoUpdate.Tests
             Assert.True(Directory.Exists(Path.Combine(la, "Data/version.txt")));
             Assert.Contains("LiveAnimation started in " + la + "\n", output);
         }
+
+        [Fact]
+        public void AFileThatStandsWithTheEntrysDateIsPassedOver()
+        {
+            Directory.CreateDirectory(Path.Combine(la, "Data"));
+            File.WriteAllText(Path.Combine(la, "Data/version.txt"), "0");
+            File.SetLastWriteTime(Path.Combine(la, "Data/version.txt"), new DateTime(2026, 8, 1));   // stubs/start の更新日付
+            File.WriteAllText(Path.Combine(la, "LiveAnimation.exe"), "0");
+            var output = Start("Return");
+            Assert.Equal("0", Installed("Data/version.txt"));
+            Assert.Contains("LiveAnimation started in " + la + "\n", output);
+        }
     }
 }
