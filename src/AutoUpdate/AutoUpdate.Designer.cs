@@ -52,7 +52,7 @@ namespace AutoUpdate
             this.Name = "AutoUpdate";
             this.Text = "AutoUpdate";
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.AutoUpdate_FormClosed);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.AutoUpdate_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

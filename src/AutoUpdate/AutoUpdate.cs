@@ -33,7 +33,7 @@ namespace AutoUpdate
         /// AutoUpdate
         /// Load
         /// </summary>
-        private void Form1_Load(object sender, EventArgs e)
+        private void AutoUpdate_Load(object sender, EventArgs e)
         {
             // LatestVersionから更新情報取得
             var ver = wc.DownloadString("http://updates.example/liveanimation/" + latestVer);
