@@ -99,8 +99,8 @@ namespace AutoUpdate
                         ZipEntry ent = zip[i];
                         complete = (float)i / (float)zip.Count;
 
-                        var path1  = ent.FileName.Split('/')[0];
-                        ent.FileName = ent.FileName.Substring(path1.Length+1);
+                        var topFolder = ent.FileName.Split('/')[0];
+                        ent.FileName = ent.FileName.Substring(topFolder.Length+1);
 
                         //ファイルがあって、更新日付が同じだったらスルーする
                         if (!ent.IsDirectory && System.IO.File.Exists(System.IO.Path.GetFullPath("../" + ent.FileName)) && System.IO.File.GetLastWriteTime("../" + ent.FileName)==ent.LastModified)
