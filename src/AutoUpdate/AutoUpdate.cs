@@ -114,8 +114,8 @@ namespace AutoUpdate
                         }
                         catch (Exception)
                         {
-                            string[] stList = { ".tmp", ".PendingOverwrite" };
-                            foreach (var ext in stList)
+                            string[] extList = { ".tmp", ".PendingOverwrite" };
+                            foreach (var ext in extList)
                             {
                                 var rollback_path = "../" + ent.FileName + ext;
                                 if (System.IO.File.Exists(rollback_path))
