@@ -49,7 +49,7 @@ namespace AutoUpdate
             label1.Text = "ダウンロード中";
             wc.DownloadProgressChanged += wc_DownloadProgressChanged;
             wc.DownloadFileCompleted   += wc_DownloadFileCompleted;
-            wc.DownloadFileAsync(new Uri("http://updates.example/liveanimation/package/LiveAnimation_" + (nVer) + "_dif.zip"), dlfile);
+            wc.DownloadFileAsync(new Uri("http://updates.example/liveanimation/package/LiveAnimation_" + nVer + "_dif.zip"), dlfile);
 
             filename = System.IO.Path.GetFullPath(dlfile);
 
@@ -97,7 +97,7 @@ namespace AutoUpdate
                     try
                     {
                         ZipEntry ent = zip[i];
-                        complete = (float)i / (float)zip.Count;
+                        complete = (float)i / zip.Count;
 
                         var topFolder = ent.FileName.Split('/')[0];
                         ent.FileName = ent.FileName.Substring(topFolder.Length+1);
