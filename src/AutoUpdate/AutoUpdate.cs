@@ -125,7 +125,7 @@ namespace AutoUpdate
                             }
                         }
 
-                        // ファイルが固定されているとZipFile.ReadZip()で取得に失敗するので無視する
+                        // ファイルが固定されているとZipFile.Read()で取得に失敗するので無視する
                     }
                     catch (Exception)
                     {
