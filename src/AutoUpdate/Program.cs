@@ -14,9 +14,7 @@ namespace AutoUpdate
             {
                 LA_IsRunning = false;
 
-                Process[] ps = Process.GetProcesses();
-
-                foreach (Process p in ps)
+                foreach (Process p in Process.GetProcesses())
                 {
                     if (p.ProcessName == "LiveAnimation")
                     {
